@@ -1,0 +1,79 @@
+using System;
+using System.Collections.Generic;
+using Fusion;
+using UnityEngine;
+
+namespace LycansMods.Shared;
+
+/// <summary>
+/// Roles by player index, set on the server and cleared at each round start before the mods' steps.
+/// </summary>
+public static class ExtendedRoles
+{
+    internal const int MaxPlayers = 16;
+
+    private static readonly Dictionary<ExtendedRole, Display> Displays = new Dictionary<ExtendedRole, Display>();
+
+    static ExtendedRoles()
+    {
+        ModNetworkHub.Register<ExtendedRolesState>();
+        GameStateRules.OnRoundStartServer(int.MinValue, "ExtendedRoles", () =>
+        {
+            var state = State;
+            if (state != null) for (var i = 0; i < MaxPlayers; i++) state[i] = 0;
+        });
+        On.PlayerController.Update += (orig, self) =>
+        {
+            orig(self);
+            if (self == PlayerController.Local && Displays.TryGetValue(Get(self), out var display)) Show(self, display);
+        };
+    }
+
+    private static ExtendedRolesState State => ModNetworkHub.Carrier?.GetComponent<ExtendedRolesState>();
+
+    public static void RegisterDisplay(ExtendedRole role, string key, Color color, bool wolfTeam, Func<bool> seesAllies)
+        => Displays[role] = new Display { Key = key, Color = color, WolfTeam = wolfTeam, SeesAllies = seesAllies };
+
+    public static ExtendedRole Get(PlayerController player)
+    {
+        var stored = State?[player.Index] ?? 0;
+        return stored > 0 ? (ExtendedRole)(stored - 1) : (ExtendedRole)(int)player.Role;
+    }
+
+    public static void Set(int index, ExtendedRole role) => State[index] = (int)role + 1;
+
+    public static bool IsWolfTeam(PlayerController player)
+        => player.Role == PlayerController.PlayerRole.Wolf || Displays.TryGetValue(Get(player), out var display) && display.WolfTeam;
+
+    private static void Show(PlayerController player, Display display)
+    {
+        var ui = GameManager.Instance.gameUI;
+        ui.RoleText = Translations.Get(display.Key);
+        ui.RoleColor = display.Color;
+        if (!display.SeesAllies()) return;
+        var allies = new List<string>();
+        PlayerRegistry.ForEach(p => { if (p != player && IsWolfTeam(p)) allies.Add(p.PlayerData.Username); });
+        ui.RoleText += "\n" + string.Join(", ", allies);
+    }
+
+    private sealed class Display
+    {
+        public string Key;
+        public Color Color;
+        public bool WolfTeam;
+        public Func<bool> SeesAllies;
+    }
+}
+
+/// <summary>
+/// One weaved word per player index: the role plus one, or 0 for the game role.
+/// </summary>
+[NetworkBehaviourWeaved(ExtendedRoles.MaxPlayers)]
+internal sealed class ExtendedRolesState : NetworkBehaviour
+{
+    public unsafe int this[int index]
+    {
+        get => NetworkedWeaving.GetInt(Ptr, index);
+        set => NetworkedWeaving.SetInt(Ptr, index, value);
+    }
+}

@@ -1,0 +1,11 @@
+namespace LycansMods.Shared;
+
+public static class PlayerLookup
+{
+    public static PlayerController ByIndex(int index)
+    {
+        PlayerController found = null;
+        PlayerRegistry.ForEach(p => { if (p.Index == index) found = p; });
+        return found;
+    }
+}
