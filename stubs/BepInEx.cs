@@ -1,6 +1,7 @@
 // Stand-in for the BepInEx mod loader: plug-in base class, settings and log.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using BepInEx.Configuration;
 using BepInEx.Logging;
 using UnityEngine;
@@ -8,7 +9,7 @@ using UnityEngine;
 namespace BepInEx
 {
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class BepInPlugin : Attribute
+    public class BepInPlugin : Attribute
     {
         public BepInPlugin(string GUID, string Name, string Version) => this.Name = Name;
         public string Name { get; }
@@ -16,7 +17,7 @@ namespace BepInEx
 
     public abstract class BaseUnityPlugin : MonoBehaviour
     {
-        protected BaseUnityPlugin() => Logger = new ManualLogSource(((BepInPlugin)Attribute.GetCustomAttribute(GetType(), typeof(BepInPlugin))).Name);
+        protected BaseUnityPlugin() => Logger = new ManualLogSource(GetType().GetCustomAttribute<BepInPlugin>().Name);
         public ConfigFile Config { get; } = new ConfigFile();
         protected ManualLogSource Logger { get; }
     }
@@ -25,7 +26,7 @@ namespace BepInEx
 namespace BepInEx.Configuration
 {
     // The bound entries by "section.key"; nothing is written to disk.
-    public sealed class ConfigFile : Dictionary<string, object>
+    public class ConfigFile : Dictionary<string, object>
     {
         public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, string description) =>
             Bind(section, key, defaultValue, new ConfigDescription(description));
@@ -38,15 +39,13 @@ namespace BepInEx.Configuration
         }
     }
 
-    public sealed class ConfigDescription
+    public class ConfigDescription
     {
-        public ConfigDescription(string description, AcceptableValueBase acceptableValues = null) => AcceptableValues = acceptableValues;
-        public AcceptableValueBase AcceptableValues { get; }
+        public ConfigDescription(string description, object acceptableValues = null) => AcceptableValues = acceptableValues;
+        public object AcceptableValues { get; }
     }
 
-    public abstract class AcceptableValueBase { public abstract object Clamp(object value); }
-
-    public sealed class AcceptableValueRange<T> : AcceptableValueBase where T : IComparable
+    public class AcceptableValueRange<T>
     {
         private readonly T _min, _max;
 
@@ -56,27 +55,27 @@ namespace BepInEx.Configuration
             _max = maxValue;
         }
 
-        public override object Clamp(object value) => ((T)value).CompareTo(_min) < 0 ? _min : ((T)value).CompareTo(_max) > 0 ? _max : value;
+        public T Clamp(T value) => Comparer<T>.Default.Compare(value, _min) < 0 ? _min : Comparer<T>.Default.Compare(value, _max) > 0 ? _max : value;
     }
 
-    public sealed class ConfigEntry<T>
+    public class ConfigEntry<T>
     {
-        internal AcceptableValueBase Range;
+        internal object Range;
         private T _value;
 
         public T Value
         {
             get => _value;
-            set => _value = Range == null ? value : (T)Range.Clamp(value);
+            set => _value = Range is AcceptableValueRange<T> range ? range.Clamp(value) : value;
         }
     }
 }
 
 namespace BepInEx.Logging
 {
-    public sealed class ManualLogSource
+    public class ManualLogSource
     {
-        public static readonly List<string> Lines = new List<string>();
+        public static readonly List<string> Lines = new();
         private readonly string _sourceName;
 
         public ManualLogSource(string sourceName) => _sourceName = sourceName;

@@ -1,20 +1,21 @@
 // Stand-in for Photon Fusion: a runner is the host peer, with no transport; weaved words live at Ptr.
 using System;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using UnityEngine;
 
 namespace Fusion;
 
 [AttributeUsage(AttributeTargets.Class)]
-public sealed class NetworkBehaviourWeavedAttribute : Attribute
+public class NetworkBehaviourWeavedAttribute : Attribute
 {
     public NetworkBehaviourWeavedAttribute(int wordCount) => WordCount = wordCount;
     public int WordCount { get; }
 }
 
-public sealed class NetworkedAttribute : Attribute { }
+public class NetworkedAttribute : Attribute { }
 
-public sealed class NetworkedWeavedAttribute : Attribute
+public class NetworkedWeavedAttribute : Attribute
 {
     public NetworkedWeavedAttribute(int wordOffset, int wordCount) { }
 }
@@ -30,7 +31,7 @@ public struct NetworkString<TSize>
     public override string ToString() => _value;
 }
 
-public sealed class NetworkRunner
+public class NetworkRunner
 {
     public bool IsServer = true;
     public PlayerRef LocalPlayer;
@@ -45,7 +46,7 @@ public sealed class NetworkRunner
     }
 }
 
-public sealed class NetworkObject : Behaviour
+public class NetworkObject : Behaviour
 {
     public NetworkRunner Runner;
     public PlayerRef InputAuthority;
@@ -57,9 +58,8 @@ public abstract unsafe class NetworkBehaviour : MonoBehaviour
 {
     protected NetworkBehaviour()
     {
-        var words = ((NetworkBehaviourWeavedAttribute)Attribute.GetCustomAttribute(GetType(), typeof(NetworkBehaviourWeavedAttribute)))?.WordCount ?? 0;
-        Ptr = (int*)Marshal.AllocHGlobal(words * sizeof(int));
-        for (var i = 0; i < words; i++) Ptr[i] = 0;
+        var words = GetType().GetCustomAttribute<NetworkBehaviourWeavedAttribute>()?.WordCount ?? 0;
+        Ptr = (int*)GCHandle.Alloc(new int[words], GCHandleType.Pinned).AddrOfPinnedObject();
     }
 
     protected int* Ptr { get; }

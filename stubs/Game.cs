@@ -39,7 +39,7 @@ public class GameState : NetworkBehaviour
 
 public static class PlayerRegistry
 {
-    public static readonly List<PlayerController> Players = new List<PlayerController>();
+    public static readonly List<PlayerController> Players = new();
     public static void ForEach(Action<PlayerController> action) => Array.ForEach(Players.ToArray(), action);
 }
 
@@ -53,9 +53,8 @@ public class PlayerController : NetworkBehaviour
     public Data PlayerData;
     public PlayerRole Role;
     public bool IsWolf, IsTrapped, IsDead; // IsWolf: in wolf form
-    public float Speed = 5f;
     public PlayerController Target; // set by the host: the player this one faces
-    // What the game did: this frame's speed (0 when it could not move), the last player interacted with.
+    // What the game did: this frame's speed, the last player interacted with.
     public float MoveSpeed;
     public PlayerController LastInteraction;
 
@@ -86,22 +85,22 @@ public class PlayerController : NetworkBehaviour
             self.UpdateTargetPrompt(target, target != null && Vector3.Distance(target.transform.position, self.transform.position) <= 2f);
         }
         self.MoveSpeed = 0f;
-        if (self.CanMove()) self.Move(self.Speed * (self.IsWolf ? 1f + GameManager.Instance.WolfSpeed / 100f : 1f));
+        if (self.CanMove()) self.Move(5f * (self.IsWolf ? 1f + GameManager.Instance.WolfSpeed / 100f : 1f));
     })(this);
 }
 
 public class GameUI : MonoBehaviour
 {
-    public sealed class ActionShortcut { public string _previousKey, Text; }
+    public class ActionShortcut { public string _previousKey, Text; }
 
-    public readonly ActionShortcut actionShortcut = new ActionShortcut();
-    // What the player sees: the prompt, and where the game shows the role, its text and colour.
+    public readonly ActionShortcut actionShortcut = new();
+    // What the player sees: the prompt, the role and its colour.
     public string Interaction, RoleText;
     public Color RoleColor;
 
     public void UpdateInteraction(string key, Color color, Managers.InputActionName action) => Interaction = Localize(key);
 
-    // Fills {1}, {2}… from the arguments; skipped while the key is the one shown.
+    // Skipped while the key is the one shown.
     public void UpdateAction(string key, Managers.InputActionName action, params object[] args)
     {
         if (key == actionShortcut._previousKey) return;

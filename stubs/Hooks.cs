@@ -1,5 +1,4 @@
-// Stand-in for MonoMod HookGen's On.* events. As HookGen chains them, the last hook added runs first and
-// reaches the one before through orig, down to the game's own body.
+// Stand-in for MonoMod HookGen's On.* hooks: the last added runs first, reaching the one before through orig.
 using System;
 using System.Linq;
 using System.Linq.Expressions;
@@ -38,7 +37,7 @@ public static class PlayerController
 
 internal static class Chain
 {
-    // Each hook becomes a method of body's type that calls the hook with the chain so far as orig.
+    // Each hook becomes a delegate of body's type that calls it with the chain so far as orig.
     internal static T Wrap<T>(Delegate hooks, T body) where T : Delegate
     {
         foreach (var hook in hooks?.GetInvocationList() ?? new Delegate[0])

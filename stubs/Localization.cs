@@ -7,7 +7,7 @@ namespace UnityEngine.Localization
 {
     public struct LocaleIdentifier { public string Code; }
 
-    public sealed class Locale
+    public class Locale
     {
         public LocaleIdentifier Identifier;
         public Locale(string code) => Identifier.Code = code;
@@ -16,9 +16,9 @@ namespace UnityEngine.Localization
 
 namespace UnityEngine.Localization.Tables
 {
-    public sealed class StringTableEntry { public string Value; }
+    public class StringTableEntry { public string Value; }
 
-    public sealed class StringTable : Dictionary<string, StringTableEntry>
+    public class StringTable : Dictionary<string, StringTableEntry>
     {
         public StringTableEntry GetEntry(string key) => ContainsKey(key) ? this[key] : null;
         public StringTableEntry AddEntry(string key, string localized) => this[key] = new StringTableEntry { Value = localized };
@@ -27,7 +27,7 @@ namespace UnityEngine.Localization.Tables
 
 namespace UnityEngine.Localization.Settings
 {
-    public sealed class LocalizedStringDatabase : Dictionary<string, StringTable> { public StringTable GetTable(string tableName) => ContainsKey(tableName) ? this[tableName] : null; }
+    public class LocalizedStringDatabase : Dictionary<string, StringTable> { public StringTable GetTable(string tableName) => ContainsKey(tableName) ? this[tableName] : null; }
 
     public static class LocalizationSettings
     {

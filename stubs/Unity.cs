@@ -23,12 +23,12 @@ public class MonoBehaviour : Behaviour
         GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(this, null);
 }
 
-public sealed class Transform : Component { public Vector3 position; }
+public class Transform : Component { public Vector3 position; }
 
-public sealed class GameObject : Object
+public class GameObject : Object
 {
-    public static readonly List<GameObject> All = new List<GameObject>();
-    private readonly List<Component> _components = new List<Component>();
+    public static readonly List<GameObject> All = new();
+    private readonly List<Component> _components = new();
 
     public GameObject(string name)
     {
@@ -52,7 +52,7 @@ public sealed class GameObject : Object
     }
 }
 
-// The frame loop, which the host drives: Update, then OnGUI, on every enabled MonoBehaviour.
+// The frame loop that the host drives: Update, then OnGUI.
 public static class Engine
 {
     public static void Frame()
@@ -91,10 +91,10 @@ public enum SystemLanguage { English, French, German, Spanish, Turkish, Italian 
 
 public static class Application
 {
-    public static SystemLanguage systemLanguage { get; set; }
+    public static SystemLanguage systemLanguage;
 }
 
-public sealed class AudioClip : Object
+public class AudioClip : Object
 {
     public float[] data;
 
@@ -108,7 +108,7 @@ public sealed class AudioClip : Object
     }
 }
 
-public sealed class AudioSource : Behaviour
+public class AudioSource : Behaviour
 {
     public static AudioClip LastClip;
     public static Vector3 LastPosition;
@@ -120,17 +120,17 @@ public sealed class AudioSource : Behaviour
     }
 }
 
-public sealed class Animator : Behaviour
+public class Animator : Behaviour
 {
     public string state;
     public void Play(string stateName) => state = stateName;
 }
 
-// IMGUI: each control adds its text to Drawn; one that the host pressed returns the host's value.
+// IMGUI: controls add their text to Drawn; one the host pressed returns the host's value.
 public static class GUILayout
 {
-    public static readonly List<string> Drawn = new List<string>();
-    private static readonly Dictionary<string, float> Pressed = new Dictionary<string, float>();
+    public static readonly List<string> Drawn = new();
+    private static readonly Dictionary<string, float> Pressed = new();
 
     public static void Press(string text, float value = 1f) => Pressed[text] = value;
     public static void Label(string text) => Drawn.Add(text);

@@ -1,5 +1,4 @@
-// The host's part, as BepInEx and the game play it: loads the plug-in, spawns a game on a host runner
-// and plays one round, printing what the local player sees.
+// The host's part (BepInEx and the game): loads the plug-in, plays one round, prints what the player sees.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -8,20 +7,18 @@ using Fusion;
 using LycansMod.Alpha;
 using LycansMods.Shared;
 using UnityEngine;
-using UnityEngine.Localization;
-using UnityEngine.Localization.Settings;
 using static GameState.EGameState;
 
 public static class Host
 {
-    // As BepInEx does: each [BepInPlugin] class becomes a component of its manager object, Awake at once.
+    // As BepInEx does: each [BepInPlugin] class becomes a component, Awake at once.
     public static BaseUnityPlugin[] LoadPlugins(Assembly assembly)
     {
         var manager = new GameObject("BepInEx_Manager");
         return assembly.GetTypes().Where(t => t.IsDefined(typeof(BepInPlugin))).Select(t => (BaseUnityPlugin)manager.AddComponent(t)).ToArray();
     }
 
-    // The game on a host runner, then four players: two wolves, two villagers. The host plays the first.
+    // The game on a host runner, then two wolves and two villagers. The host plays the first.
     public static PlayerController[] SpawnGame(NetworkRunner runner)
     {
         runner.LocalPlayer = new PlayerRef { PlayerId = 1 };
@@ -42,7 +39,7 @@ public static class Host
         }).ToArray();
     }
 
-    // From the lobby into play, where the server picks the Alpha; the host then takes the Alpha's seat.
+    // Lobby to play, where the server picks the Alpha; the host then takes the Alpha's seat.
     public static PlayerController StartRound(NetworkRunner runner, PlayerController[] players)
     {
         GameManager.State.SetState(Lobby);
@@ -58,7 +55,6 @@ public static class Host
         var runner = new NetworkRunner();
         var players = SpawnGame(runner);
         var ui = GameManager.Instance.gameUI;
-        LocalizationSettings.SelectedLocale = new Locale("fr");
         GUILayout.Press(ModConfigPanel.OpenButton);
         Engine.Frame();
         Console.WriteLine("Lobby, panel: " + string.Join(" | ", GUILayout.Drawn).Split('\n')[0]);
@@ -67,16 +63,16 @@ public static class Host
         Engine.Frame();
         var alpha = StartRound(runner, players);
         alpha.Target = players[2];
-        foreach (var stage in new[] { "Round start", "After a meeting", "Safe kill", "Wolf form", "Trapped" })
+        foreach (var stage in new[] { "Round start", "Meeting", "Safe kill", "Wolf form", "Trapped" })
         {
-            if (stage == "After a meeting") GameManager.State.SetState(Meeting);
-            if (stage == "After a meeting") GameManager.State.SetState(Play);
+            if (stage == "Meeting") GameManager.State.SetState(Meeting);
+            GameManager.State.SetState(Play);
             if (stage == "Safe kill") alpha.Interact(players[2]);
             alpha.IsWolf = stage == "Wolf form" || stage == "Trapped";
             alpha.IsTrapped = stage == "Trapped";
             Engine.Frame();
             Console.WriteLine($"{stage}: {alpha.PlayerData.Username} sees {ui.RoleText.Replace('\n', '+')}, prompt \"{ui.Interaction}\", counter {ui.actionShortcut.Text}, "
-                + $"dead: {string.Join(",", players.Where(p => p.IsDead).Select(p => p.PlayerData.Username))}, sound: {AudioSource.LastClip?.name}, speed: {alpha.MoveSpeed:0.##}");
+                + $"{players[2].PlayerData.Username} dead: {players[2].IsDead}, sound: {AudioSource.LastClip?.name}, speed: {alpha.MoveSpeed:0.##}");
         }
     }
 }

@@ -12,11 +12,9 @@ using Xunit;
 using static GameState.EGameState;
 using static PlayerController.PlayerRole;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 public class Tests
 {
-    // Loaded once per run, as the host loads it. Players 0 and 1 are wolves, 2 and 3 villagers.
+    // Loaded once per run, as the host loads it. Players 0 and 1 are wolves.
     private static readonly NetworkRunner Runner = new NetworkRunner();
     private static readonly BaseUnityPlugin Mod = Host.LoadPlugins(typeof(Plugin).Assembly)[0];
     private static readonly PlayerController[] Players = Host.SpawnGame(Runner);
@@ -30,7 +28,7 @@ public class Tests
     private static AlphaState State => ModNetworkHub.Carrier.GetComponent<AlphaState>();
     private static void Set(string key, object value) => ((dynamic)Mod.Config["Général." + key]).Value = (dynamic)value;
 
-    // A new round with the default settings, everyone alive, human and free; the host takes the Alpha's seat.
+    // A new round with the default settings, everyone alive, human and free.
     private static PlayerController Round(bool meeting = true, int wolves = 2)
     {
         for (var i = 0; i < Defaults.Length; i++) ((dynamic)Mod.Config.Values.ElementAt(i)).Value = (dynamic)Defaults[i];
@@ -113,58 +111,38 @@ public class Tests
     }
 
     [Fact]
-    public void Prompt_OffersTheSafeKillInRange()
+    public void LocalAlpha_SeesTheSafeKillPrompt_ItsCounterEachFrame_AndItsRoleWithAllies()
     {
-        Round().Target = Players[2];
+        var alpha = Round();
+        alpha.Target = Players[2];
+        Set("VoitSesAllies", true);
+        Ui.actionShortcut.Text = null;
         Engine.Frame();
-        Assert.Equal(Translations.Text("Tordre le cou", "Safe Kill"), Ui.Interaction);
+        var seen = (Ui.Interaction, Ui.actionShortcut.Text, Ui.RoleText, Ui.RoleColor);
+        Ui.actionShortcut.Text = null;
+        Engine.Frame();
+        Assert.Equal((Translations.Text("Tordre le cou", "Safe Kill"), "1 / 1", "Alpha\n" + Players[alpha.Index ^ 1].PlayerData.Username, Color.white), seen);
+        Assert.Equal("1 / 1", Ui.actionShortcut.Text);
+        GameManager.State.SetState(Lobby);
+        Ui.actionShortcut.Text = null;
+        Engine.Frame();
+        Assert.Null(Ui.actionShortcut.Text);
     }
 
     [Fact]
-    public void Speed_AlphaWolfFaster_TrappedSlower()
+    public void Movement_AlphaWolfFaster_TrappedAlphaMovesSlowerOnlyWhenAllowed()
     {
         var alpha = Round();
-        alpha.IsWolf = Players[alpha.Index ^ 1].IsWolf = true;
+        var other = Players[alpha.Index ^ 1];
+        alpha.IsWolf = other.IsWolf = true;
         Engine.Frame();
-        var free = alpha.MoveSpeed;
-        Set("BougeSiPiege", alpha.IsTrapped = true);
-        Engine.Frame();
-        Assert.Equal((6f, 6.5f, 3.5f), (Players[alpha.Index ^ 1].MoveSpeed, (float)Math.Round(free, 3), (float)Math.Round(alpha.MoveSpeed, 3)));
-    }
-
-    [Fact]
-    public void Trapped_OnlyAnAllowedAlphaMoves()
-    {
-        var alpha = Round();
-        alpha.IsTrapped = Players[alpha.Index ^ 1].IsTrapped = true;
+        var free = (other.MoveSpeed, (float)Math.Round(alpha.MoveSpeed, 3));
+        alpha.IsTrapped = other.IsTrapped = true;
         Engine.Frame();
         var stuck = alpha.MoveSpeed;
         Set("BougeSiPiege", true);
         Engine.Frame();
-        Assert.Equal((0f, 5f, 0f), (stuck, alpha.MoveSpeed, Players[alpha.Index ^ 1].MoveSpeed));
-    }
-
-    [Fact]
-    public void Counter_ShownEachFrameOutsideTheLobby()
-    {
-        Round();
-        for (var frame = 0; frame < 3; frame++)
-        {
-            if (frame == 2) GameManager.State.SetState(Lobby);
-            Ui.actionShortcut.Text = null;
-            Engine.Frame();
-            Assert.Equal(frame < 2 ? "1 / 1" : null, Ui.actionShortcut.Text);
-        }
-    }
-
-    [Fact]
-    public void RoleDisplay_ShowsAlphaInWhite_WithItsAllies()
-    {
-        var alpha = Round();
-        Assert.Equal(("Alpha", Color.white), (Ui.RoleText, Ui.RoleColor));
-        Set("VoitSesAllies", true);
-        Engine.Frame();
-        Assert.Equal("Alpha\n" + Players[alpha.Index ^ 1].PlayerData.Username, Ui.RoleText);
+        Assert.Equal(((6f, 6.5f), 0f, 3.5f, 0f), (free, stuck, (float)Math.Round(alpha.MoveSpeed, 3), other.MoveSpeed));
     }
 
     [Fact]

@@ -2,12 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using NAudio.Wave;
 using UnityEngine;
 
 namespace LycansMods.Shared;
 
 /// <summary>
-/// An assembly's embedded 16-bit PCM .wav files become clips named by file name, which the game's
+/// An assembly's embedded .wav files become clips named by file name, which the game's
 /// follow sound plays.
 /// </summary>
 public static class AudioBank
@@ -20,34 +21,18 @@ public static class AudioBank
             if (!resource.EndsWith(".wav", StringComparison.OrdinalIgnoreCase)) continue;
             var name = Path.GetFileNameWithoutExtension(resource);
             name = name.Substring(name.LastIndexOf('.') + 1);
-            using (var reader = new BinaryReader(assembly.GetManifestResourceStream(resource))) clips[name] = Decode(name, reader);
+            using (var wav = new WaveFileReader(assembly.GetManifestResourceStream(resource)))
+            {
+                var samples = new float[wav.SampleCount * wav.WaveFormat.Channels];
+                wav.ToSampleProvider().Read(samples, 0, samples.Length);
+                clips[name] = AudioClip.Create(name, (int)wav.SampleCount, wav.WaveFormat.Channels, wav.WaveFormat.SampleRate, false);
+                clips[name].SetData(samples, 0);
+            }
         }
         HookPipeline.Once("AudioBank", () => On.GameManager.Rpc_BroadcastFollowSound += (orig, runner, sound, position, range, volume) =>
         {
             if (clips.TryGetValue(sound.ToString(), out var clip)) AudioSource.PlayClipAtPoint(clip, position, volume);
             else orig(runner, sound, position, range, volume);
         });
-    }
-
-    private static AudioClip Decode(string name, BinaryReader reader)
-    {
-        int channels = 1, frequency = 44100;
-        reader.ReadBytes(12);
-        while (true)
-        {
-            var chunk = new string(reader.ReadChars(4));
-            var body = reader.ReadBytes(reader.ReadInt32());
-            if (chunk == "fmt ")
-            {
-                channels = BitConverter.ToInt16(body, 2);
-                frequency = BitConverter.ToInt32(body, 4);
-            }
-            if (chunk != "data") continue;
-            var samples = new float[body.Length / 2];
-            for (var i = 0; i < samples.Length; i++) samples[i] = BitConverter.ToInt16(body, 2 * i) / 32768f;
-            var clip = AudioClip.Create(name, samples.Length / channels, channels, frequency, false);
-            clip.SetData(samples, 0);
-            return clip;
-        }
     }
 }

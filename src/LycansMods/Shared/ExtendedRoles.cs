@@ -12,7 +12,7 @@ public static class ExtendedRoles
 {
     internal const int MaxPlayers = 16;
 
-    private static readonly Dictionary<ExtendedRole, Display> Displays = new Dictionary<ExtendedRole, Display>();
+    private static readonly Dictionary<ExtendedRole, (string Key, Color Color, bool WolfTeam, Func<bool> SeesAllies)> Displays = new();
 
     static ExtendedRoles()
     {
@@ -25,14 +25,21 @@ public static class ExtendedRoles
         On.PlayerController.Update += (orig, self) =>
         {
             orig(self);
-            if (self == PlayerController.Local && Displays.TryGetValue(Get(self), out var display)) Show(self, display);
+            if (self != PlayerController.Local || !Displays.TryGetValue(Get(self), out var display)) return;
+            var ui = GameManager.Instance.gameUI;
+            ui.RoleText = Translations.Get(display.Key);
+            ui.RoleColor = display.Color;
+            if (!display.SeesAllies()) return;
+            var allies = new List<string>();
+            PlayerRegistry.ForEach(p => { if (p != self && IsWolfTeam(p)) allies.Add(p.PlayerData.Username); });
+            ui.RoleText += "\n" + string.Join(", ", allies);
         };
     }
 
     private static ExtendedRolesState State => ModNetworkHub.Carrier?.GetComponent<ExtendedRolesState>();
 
     public static void RegisterDisplay(ExtendedRole role, string key, Color color, bool wolfTeam, Func<bool> seesAllies)
-        => Displays[role] = new Display { Key = key, Color = color, WolfTeam = wolfTeam, SeesAllies = seesAllies };
+        => Displays[role] = (key, color, wolfTeam, seesAllies);
 
     public static ExtendedRole Get(PlayerController player)
     {
@@ -44,25 +51,6 @@ public static class ExtendedRoles
 
     public static bool IsWolfTeam(PlayerController player)
         => player.Role == PlayerController.PlayerRole.Wolf || Displays.TryGetValue(Get(player), out var display) && display.WolfTeam;
-
-    private static void Show(PlayerController player, Display display)
-    {
-        var ui = GameManager.Instance.gameUI;
-        ui.RoleText = Translations.Get(display.Key);
-        ui.RoleColor = display.Color;
-        if (!display.SeesAllies()) return;
-        var allies = new List<string>();
-        PlayerRegistry.ForEach(p => { if (p != player && IsWolfTeam(p)) allies.Add(p.PlayerData.Username); });
-        ui.RoleText += "\n" + string.Join(", ", allies);
-    }
-
-    private sealed class Display
-    {
-        public string Key;
-        public Color Color;
-        public bool WolfTeam;
-        public Func<bool> SeesAllies;
-    }
 }
 
 /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using static GameState.EGameState;
 
 namespace LycansMods.Shared;
 
@@ -26,8 +27,7 @@ public static class GameStateRules
     {
         Register(priority, owner, data =>
         {
-            if ((bool)data["server"] && (GameState.EGameState)data["previous"] == GameState.EGameState.Lobby
-                && (GameState.EGameState)data["next"] == GameState.EGameState.Play) step();
+            if ((bool)data["server"] && (GameState.EGameState)data["previous"] == Lobby && (GameState.EGameState)data["next"] == Play) step();
         });
     }
 

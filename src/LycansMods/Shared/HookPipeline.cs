@@ -4,8 +4,8 @@ using System.Collections.Generic;
 namespace LycansMods.Shared;
 
 /// <summary>
-/// Steps per game method, kept in the AppDomain with BCL types only so that every mod's assembly
-/// shares them. "cancel" in a call's data stops the Before steps and skips the game's method.
+/// Steps per game method, kept in the AppDomain with BCL types only, for every mod's assembly.
+/// "cancel" in a call's data stops the Before steps and skips the game's method.
 /// </summary>
 public static class HookPipeline
 {

@@ -21,7 +21,7 @@ public sealed class ModConfigPanel : MonoBehaviour
         foreach (var mod in ModConfigRegistry.Mods.OrderBy(m => (string)m["chapter"]))
         {
             if ((string)mod["chapter"] != chapter) GUILayout.Label(chapter = (string)mod["chapter"]);
-            Toggle((string)mod["name"], (Func<bool>)mod["get"], (Action<bool>)mod["set"]);
+            Field(mod);
             Label(mod, "summary");
             foreach (var field in (List<Dictionary<string, object>>)mod["fields"]) Field(field);
             Label(mod, "wiki");
@@ -32,20 +32,15 @@ public sealed class ModConfigPanel : MonoBehaviour
     {
         var label = (string)field["label"];
         if ((int)field["type"] == (int)ModConfigFieldType.Bool)
-            Toggle(label, (Func<bool>)field["get"], (Action<bool>)field["set"]);
-        else
         {
-            var value = ((Func<int>)field["get"])();
-            GUILayout.Label(label);
-            var chosen = (int)Math.Round(GUILayout.HorizontalSlider(value, (int)field["min"], (int)field["max"]));
-            if (chosen != value) ((Action<int>)field["set"])(chosen);
+            var on = ((Func<bool>)field["get"])();
+            if (GUILayout.Toggle(on, label) != on) ((Action<bool>)field["set"])(!on);
+            return;
         }
-    }
-
-    private static void Toggle(string label, Func<bool> get, Action<bool> set)
-    {
-        var value = get();
-        if (GUILayout.Toggle(value, label) != value) set(!value);
+        var value = ((Func<int>)field["get"])();
+        GUILayout.Label(label);
+        var chosen = (int)Math.Round(GUILayout.HorizontalSlider(value, (int)field["min"], (int)field["max"]));
+        if (chosen != value) ((Action<int>)field["set"])(chosen);
     }
 
     private static void Label(Dictionary<string, object> entry, string key)

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace LycansMods.Shared;
 
 /// <summary>
-/// Plain dictionaries in the AppDomain, so that one panel reads every mod's page.
+/// Plain dictionaries in the AppDomain, so that one panel reads every mod's page; a mod's entry is its enable field.
 /// </summary>
 public static class ModConfigRegistry
 {
@@ -14,7 +14,8 @@ public static class ModConfigRegistry
     {
         var mod = new Dictionary<string, object>
         {
-            ["name"] = name, ["get"] = getEnabled, ["set"] = setEnabled, ["chapter"] = "", ["fields"] = new List<Dictionary<string, object>>()
+            ["type"] = (int)ModConfigFieldType.Bool, ["label"] = name, ["get"] = getEnabled, ["set"] = setEnabled, ["chapter"] = "",
+            ["fields"] = new List<Dictionary<string, object>>()
         };
         Mods.Add(mod);
         return new ModConfigPage(mod);

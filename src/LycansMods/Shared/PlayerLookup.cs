@@ -1,3 +1,5 @@
+using UnityEngine;
+
 namespace LycansMods.Shared;
 
 public static class PlayerLookup
@@ -8,4 +10,9 @@ public static class PlayerLookup
         PlayerRegistry.ForEach(p => { if (p.Index == index) found = p; });
         return found;
     }
+}
+
+public static class CustomAnimations
+{
+    public static void Play(PlayerController player, string state) => player.GetComponent<Animator>()?.Play(state);
 }

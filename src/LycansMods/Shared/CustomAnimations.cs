@@ -1,8 +1,0 @@
-using UnityEngine;
-
-namespace LycansMods.Shared;
-
-public static class CustomAnimations
-{
-    public static void Play(PlayerController player, string state) => player.GetComponent<Animator>()?.Play(state);
-}
