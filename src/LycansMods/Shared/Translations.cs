@@ -144,12 +144,6 @@ namespace LycansMods.Shared
         /// The dictionary lives in the AppDomain so that entries added by separate plugins end up
         /// together.
         /// </summary>
-        private static Dictionary<string, string[]> Entries()
-        {
-            if (AppDomain.CurrentDomain.GetData(EntriesKey) is Dictionary<string, string[]> dict) return dict;
-            var created = new Dictionary<string, string[]>();
-            AppDomain.CurrentDomain.SetData(EntriesKey, created);
-            return created;
-        }
+        private static Dictionary<string, string[]> Entries() => HookPipeline.Kept<Dictionary<string, string[]>>(EntriesKey);
     }
 }
