@@ -1,6 +1,5 @@
 using BepInEx;
 using BepInEx.Configuration;
-using Fusion;
 using LycansMods.Shared;
 using UnityEngine;
 
@@ -183,10 +182,10 @@ namespace LycansMod.Alpha
             // The budget is spent before the kill, and each call takes exactly one.
             state.Remaining--;
             target.Rpc_Kill(self.Ref);
-            GameManager.Rpc_BroadcastFollowSound(self.Runner, (NetworkString<_16>)"ALPHA_KILL",
+            GameManager.Rpc_BroadcastFollowSound(self.Runner, "ALPHA_KILL",
                 target.transform.position, 6f, 0.15f);
             CustomAnimations.Play(self, "punching");
-            Log.Info($"[Alpha] Kill discret de {self.Index} sur {target.Index}, restants={State.Remaining}.");
+            Log.Info($"[Alpha] Kill discret de {self.Index} sur {target.Index}, restants={state.Remaining}.");
         }
 
         private static bool OfferSafeKill(PlayerTargetContext ctx)
