@@ -44,7 +44,7 @@ public static class ExtendedRoles
     public static ExtendedRole Get(PlayerController player)
     {
         var stored = State?[player.Index] ?? 0;
-        return stored > 0 ? (ExtendedRole)(stored - 1) : (ExtendedRole)(int)player.Role;
+        return stored > 0 ? (ExtendedRole)(stored - 1) : (ExtendedRole)player.Role;
     }
 
     public static void Set(int index, ExtendedRole role) => State[index] = (int)role + 1;

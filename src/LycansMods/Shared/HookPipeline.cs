@@ -23,15 +23,15 @@ public static class HookPipeline
     public static void Register(string method, int priority, string owner, HookPhase phase, Action<IDictionary<string, object>> step)
     {
         var steps = Steps(method);
-        steps.Insert(steps.FindLastIndex(s => s.Item1 <= priority) + 1, Tuple.Create(priority, owner, (int)phase, step));
+        steps.Insert(steps.FindLastIndex(s => s.Priority <= priority) + 1, (priority, owner, (int)phase, step));
     }
 
     public static void RunBefore(string method, IDictionary<string, object> data)
     {
         foreach (var s in Steps(method).ToArray())
         {
-            if (s.Item3 != (int)HookPhase.Before) continue;
-            s.Item4(data);
+            if (s.Phase != (int)HookPhase.Before) continue;
+            s.Step(data);
             if (IsCancelled(data)) return;
         }
     }
@@ -39,7 +39,7 @@ public static class HookPipeline
     public static void RunAfter(string method, IDictionary<string, object> data)
     {
         foreach (var s in Steps(method).ToArray())
-            if (s.Item3 == (int)HookPhase.After) s.Item4(data);
+            if (s.Phase == (int)HookPhase.After) s.Step(data);
     }
 
     /// <summary>
@@ -60,6 +60,6 @@ public static class HookPipeline
         return created;
     }
 
-    private static List<Tuple<int, string, int, Action<IDictionary<string, object>>>> Steps(string method)
-        => Kept<List<Tuple<int, string, int, Action<IDictionary<string, object>>>>>("lycans.mods.hooks1." + method);
+    private static List<(int Priority, string Owner, int Phase, Action<IDictionary<string, object>> Step)> Steps(string method)
+        => Kept<List<(int Priority, string Owner, int Phase, Action<IDictionary<string, object>> Step)>>("lycans.mods.hooks1." + method);
 }
