@@ -20,6 +20,7 @@ public class Tests
     private static readonly PlayerController[] Players = Host.SpawnGame(Runner);
     private static readonly object[] Defaults = Mod.Config.Values.Select(entry => (object)((dynamic)entry).Value).ToArray();
 
+    // Explicit, so the fields above are set before the first test, whichever it is.
     static Tests()
     {
     }
